@@ -46,6 +46,13 @@ namespace SnatchIE
 			}
 		}
 
+		public SnatchIE()
+		{
+			this.InitializeComponent();
+			this.shellWindows = new ShellWindows();
+			this.IEHandles = new ArrayList();
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )
