@@ -51,6 +51,10 @@ namespace SnatchIE
 			this.InitializeComponent();
 			this.shellWindows = new ShellWindows();
 			this.IEHandles = new ArrayList();
+			this.IsAutoSync = this.toolBarButtonAutoSync.Pushed;
+			this.shellWindows_WindowRegistered(0);
+			this.shellWindows.WindowRegistered += new DShellWindowsEvents_WindowRegisteredEventHandler(this.shellWindows_WindowRegistered);
+			this.shellWindows.WindowRevoked += new DShellWindowsEvents_WindowRevokedEventHandler(this.shellWindows_WindowRevoked);
 		}
 
 		protected override void Dispose( bool disposing )
@@ -197,6 +201,23 @@ namespace SnatchIE
 			{
 				this.listViewUrl_Load();
 				this.listViewUrl_Load();
+			}
+		}
+
+		/// <summary>
+		/// Follows the navigation of each iexplore window not followed yet, and stores its HWND.
+		/// </summary>
+		private void shellWindows_WindowRegistered(int z)
+		{
+			foreach (InternetExplorer window in shellWindows)
+			{
+				string nameString = Path.GetFileNameWithoutExtension(window.FullName).ToLower();
+				if (nameString.Equals("iexplore") && !this.IEHandles.Contains(window.HWND.ToString()))
+				{
+					this.browser = window;
+					this.browser.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.browser_BeforeNavigate2);
+					this.IEHandles.Add(this.browser.HWND.ToString());
+				}
 			}
 		}
 

@@ -117,6 +117,19 @@ namespace SnatchIETests
 		}
 
 		/// <summary>
+		/// Lets the stand-in shell's timer run until the rows are as expected or a time has passed.
+		/// </summary>
+		private string Rows(string expected)
+		{
+			for (int wait = 0; wait < 40 && this.Rows() != expected; wait++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(50);
+			}
+			return this.Rows();
+		}
+
+		/// <summary>
 		/// Waits until as many window files as expected have the address url, and returns their count.
 		/// </summary>
 		private int Browsers(string url, int expected)
@@ -209,6 +222,45 @@ namespace SnatchIETests
 			this.Click(6);
 			Assert.Equal(1, this.aboutClicks);
 			Assert.Equal(1, this.Browsers("mailto:jane.doe@mail.example;janedoe@inbox.example;janedoe@webmail.example;jdoe@work.example?subject=SnatchIE", 1));
+		}
+
+		[Fact]
+		public void AutoSyncFollowsIexploreNavigation()
+		{
+			this.Window(7, "/x/iexplore", "A", "http://a.example/");
+			this.Start();
+			this.Window(8, "/x/iexplore.exe", "B", "http://b.example/");
+			this.Rows("never");
+			this.Window(8, "/x/iexplore.exe", "B", "http://b.example/next");
+			Assert.Equal("A http://a.example/;B http://b.example/next;", this.Rows("A http://a.example/;B http://b.example/next;"));
+			this.Window(7, "/x/iexplore", "A", "http://a.example/next");
+			Assert.Equal("A http://a.example/next;B http://b.example/next;", this.Rows("A http://a.example/next;B http://b.example/next;"));
+		}
+
+		[Fact]
+		public void NavigationNotFollowedWhenOffOrNotIexplore()
+		{
+			this.Window(7, "/x/iexplore", "A", "http://a.example/");
+			this.Window(8, "/x/firefox", "B", "http://b.example/");
+			this.Start();
+			this.Window(8, "/x/firefox", "B", "http://b.example/next");
+			Assert.Equal("A http://a.example/;B http://b.example/;", this.Rows("never"));
+
+			((ToolBar)this.Field("toolBar")).Buttons[1].Pushed = false;
+			this.Click(1);
+			this.Window(7, "/x/iexplore", "A", "http://a.example/next");
+			Assert.Equal("A http://a.example/;B http://b.example/;", this.Rows("never"));
+		}
+
+		[Fact]
+		public void ClosedWindowDroppedFromHandles()
+		{
+			this.Window(7, "/x/iexplore", "A", "http://a.example/");
+			this.Window(8, "/x/iexplore", "B", "http://b.example/");
+			this.Start();
+			File.Delete(Path.Combine(this.folder, "7"));
+			this.Rows("never");
+			Assert.Equal(new object[] { "8" }, ((ArrayList)this.Field("IEHandles")).ToArray());
 		}
 	}
 }
