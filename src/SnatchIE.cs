@@ -307,18 +307,25 @@ namespace SnatchIE
 				XmlTextReader reader = new XmlTextReader(openFileDialog.FileName);
 				reader.XmlResolver = null;
 				reader.WhitespaceHandling = WhitespaceHandling.None;
-				reader.MoveToContent();
-				ListViewItem item = null;
-				while (reader.Read())
+				try
 				{
-					// Relies on Save writing Name before Url. The root element and end tags have
-					// no attributes and give an empty Value, so the length check skips them.
-					reader.MoveToFirstAttribute();
-					item = new ListViewItem(reader.Value);
-					reader.MoveToNextAttribute();
-					item.SubItems.Add(reader.Value);
-					if (reader.Value.Length > 0)
-						this.IE_Start(reader.Value);
+					reader.MoveToContent();
+					ListViewItem item = null;
+					while (reader.Read())
+					{
+						// Relies on Save writing Name before Url. The root element and end tags have
+						// no attributes and give an empty Value, so the length check skips them.
+						reader.MoveToFirstAttribute();
+						item = new ListViewItem(reader.Value);
+						reader.MoveToNextAttribute();
+						item.SubItems.Add(reader.Value);
+						if (reader.Value.Length > 0)
+							this.IE_Start(reader.Value);
+					}
+				}
+				finally
+				{
+					reader.Close();
 				}
 
 				foreach (ColumnHeader column in this.listViewUrl.Columns)
