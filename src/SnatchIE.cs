@@ -342,8 +342,8 @@ namespace SnatchIE
 		private void listViewUrl_DoubleClick(object sender, System.EventArgs e)
 		{
 			// MultiSelect is off, so at most one item is selected.
-			ListViewItem selectedIemt = this.listViewUrl.SelectedItems[0];
-			this.IE_Start(selectedIemt.SubItems[1].Text);
+			ListViewItem selectedItem = this.listViewUrl.SelectedItems[0];
+			this.IE_Start(selectedItem.SubItems[1].Text);
 		}
 
 		private void toolBar_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
