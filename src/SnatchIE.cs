@@ -207,7 +207,7 @@ namespace SnatchIE
 		/// <summary>
 		/// Follows the navigation of each iexplore window not followed yet, and stores its HWND.
 		/// </summary>
-		private void shellWindows_WindowRegistered(int z)
+		private void shellWindows_WindowRegistered(int cookie)
 		{
 			foreach (InternetExplorer window in shellWindows)
 			{
@@ -225,7 +225,7 @@ namespace SnatchIE
 		/// Collects the HWNDs of windows hosted by iexplore. At most one stored handle is removed
 		/// per call, the first one no longer present.
 		/// </summary>
-		private void shellWindows_WindowRevoked(int z)
+		private void shellWindows_WindowRevoked(int cookie)
 		{
 			string nameString;
 			ArrayList IEHandles2 = new ArrayList();
