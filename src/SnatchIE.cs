@@ -228,24 +228,24 @@ namespace SnatchIE
 		private void shellWindows_WindowRevoked(int cookie)
 		{
 			string nameString;
-			ArrayList IEHandles2 = new ArrayList();
+			ArrayList currentIEHandles = new ArrayList();
 
 			foreach (InternetExplorer browser in shellWindows)
 			{
 				nameString = Path.GetFileNameWithoutExtension(browser.FullName).ToLower();
 				if (nameString.Equals("iexplore"))
 				{
-					IEHandles2.Add(browser.HWND.ToString());
+					currentIEHandles.Add(browser.HWND.ToString());
 				}
 			}
 			
 			for (int i = 0; i < this.IEHandles.Count; i++)
 			{
 				bool bIsIEExist = false;
-				for (int j = 0; j < IEHandles2.Count; j++)
+				for (int j = 0; j < currentIEHandles.Count; j++)
 				{
 					// Handles are stored as strings and compared as integers.
-					if (Convert.ToInt32(this.IEHandles[i]) == Convert.ToInt32(IEHandles2[j]))
+					if (Convert.ToInt32(this.IEHandles[i]) == Convert.ToInt32(currentIEHandles[j]))
 					{
 						bIsIEExist = true;
 					}
