@@ -96,7 +96,7 @@ namespace SnatchIETests
 				}
 				if (dialog.AcceptButton != null)
 				{
-					((Button)(this.answer == null ? dialog.CancelButton : dialog.AcceptButton)).PerformClick();
+					(this.answer == null ? dialog.CancelButton : dialog.AcceptButton).PerformClick();
 					return;
 				}
 			}
